@@ -982,7 +982,7 @@ namespace AddIn
 
         public string ПолучитьФотоБМППоРазмеруКамеры1(int Width, int Height)
         {
-            MemoryStream ms = new MemoryStream(engine.btImgBmp1);
+            MemoryStream ms = new MemoryStream(engine.btImgJpeg1);
             Image image = Image.FromStream(ms, false);
             image = ResizeImage(image, new System.Drawing.Size(Width, Height));
             using (MemoryStream memoryStream = new MemoryStream())
@@ -1009,7 +1009,7 @@ namespace AddIn
 
         public string ПолучитьФотоБМППоРазмеруКамеры3(int Width, int Height)
         {
-            MemoryStream ms = new MemoryStream(engine.btImgBmp3);
+            MemoryStream ms = new MemoryStream(engine.btImgJpeg3);
             Image image = Image.FromStream(ms, false);
             image = ResizeImage(image, new System.Drawing.Size(Width, Height));
             using (MemoryStream memoryStream = new MemoryStream())
