@@ -57,22 +57,21 @@ namespace WeighbridgeStub
         {
             while (listener.IsListening)
             {
-                HttpListenerContext context;
                 try
                 {
-                    context = listener.GetContext();
+                    HttpListenerContext context = listener.GetContext();
+                    try
+                    {
+                        Answer(context);
+                    }
+                    catch (Exception e)
+                    {
+                        Send(context, 400, "text/plain", e.Message);
+                    }
                 }
                 catch (Exception)
                 {
-                    return;
-                }
-                try
-                {
-                    Answer(context);
-                }
-                catch (Exception e)
-                {
-                    Send(context, 400, "text/plain", e.Message);
+                    // The listener was stopped, or the client went away before its answer.
                 }
             }
         }

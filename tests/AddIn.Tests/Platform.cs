@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using AddIn;
@@ -70,6 +73,24 @@ namespace AddIn.Tests
             {
                 Assert.True(watch.ElapsedMilliseconds < 5000, "timed out waiting for " + what);
                 Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// Opens the server as the platform does and waits for the first good poll.
+        /// </summary>
+        public void Open(StandIn server)
+        {
+            Call("ОткрытьСерверВесы", server.Url, false);
+            WaitUntil(() => (string)Get("ИмяВесов") == "Весы 1", "the first poll");
+        }
+
+        public static void AssertImage(object base64, ImageFormat format, int width, int height)
+        {
+            using (Image image = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)base64))))
+            {
+                Assert.Equal(format, image.RawFormat);
+                Assert.Equal(new Size(width, height), image.Size);
             }
         }
 

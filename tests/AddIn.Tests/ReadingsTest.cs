@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Drawing.Imaging;
-using System.IO;
 using Xunit;
 
 namespace AddIn.Tests
@@ -48,21 +46,12 @@ namespace AddIn.Tests
                 Platform.WaitUntil(() => platform.Events("ServerUpdatePhoto").Length > 0, "ServerUpdatePhoto");
                 for (int camera = 1; camera <= 4; camera++)
                 {
-                    AssertImage(platform.Call("ПолучитьФотоКамеры" + camera), ImageFormat.Jpeg, 320, 240);
-                    AssertImage(platform.Call("ПолучитьФотоБМПКамеры" + camera), ImageFormat.Bmp, 320, 240);
+                    Platform.AssertImage(platform.Call("ПолучитьФотоКамеры" + camera), ImageFormat.Jpeg, 320, 240);
+                    Platform.AssertImage(platform.Call("ПолучитьФотоБМПКамеры" + camera), ImageFormat.Bmp, 320, 240);
                     // The picture is scaled to fit, keeping its shape.
-                    AssertImage(platform.Call("ПолучитьФотоПоРазмеруКамеры" + camera, 160m, 160m), ImageFormat.Jpeg, 160, 120);
-                    AssertImage(platform.Call("ПолучитьФотоБМППоРазмеруКамеры" + camera, 200m, 75m), ImageFormat.Bmp, 100, 75);
+                    Platform.AssertImage(platform.Call("ПолучитьФотоПоРазмеруКамеры" + camera, 160m, 160m), ImageFormat.Jpeg, 160, 120);
+                    Platform.AssertImage(platform.Call("ПолучитьФотоБМППоРазмеруКамеры" + camera, 200m, 75m), ImageFormat.Bmp, 100, 75);
                 }
-            }
-        }
-
-        static void AssertImage(object base64, ImageFormat format, int width, int height)
-        {
-            using (Image image = Image.FromStream(new MemoryStream(Convert.FromBase64String((string)base64))))
-            {
-                Assert.Equal(format, image.RawFormat);
-                Assert.Equal(new Size(width, height), image.Size);
             }
         }
 

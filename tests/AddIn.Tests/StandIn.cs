@@ -22,7 +22,7 @@ namespace AddIn.Tests
         {
             Directory.CreateDirectory(Folder);
             foreach (string file in new[] { "params.json", "autovsv.json" })
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(Folder, file));
+                File.Copy(Path.Combine(Path.GetDirectoryName(typeof(StandIn).Assembly.Location), file), Path.Combine(Folder, file));
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
