@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading;
@@ -127,6 +128,32 @@ namespace AddIn.Tests
 
                 platform.Call("ЗаписатьДокументВзвешивания", DocumentFields.Select(name => (object)"").ToArray());
                 Platform.WaitUntil(() => (int)platform.Get("АвтоВзвешиваниеВыбрано") == 0, "the selection cleared");
+                Assert.Equal("", platform.Call("ПолучитьПараметрАвтоВзвешивания", "CODE"));
+            }
+        }
+    
+        [Fact]
+        public void NoNewWeighingOrARecordWithoutDateAndTimeIsNotSelected()
+        {
+            using (StandIn server = new StandIn())
+            using (Platform platform = new Platform())
+            {
+                Dictionary<string, object> data = server.Params;
+                data["AutoVsv_CountNewRecord"] = 0;
+                server.Params = data;
+                platform.Open(server);
+                platform.Call("ВыбратьАвтоВзвешивание");
+                Thread.Sleep(500);
+                Assert.Empty(platform.Events("UpdateAutoVsvSelect"));
+
+                server.Write("autovsv.json", "{ \"CODE\": \"000000018\" }");
+                data["AutoVsv_CountNewRecord"] = 1;
+                server.Params = data;
+                Platform.WaitUntil(() => (int)platform.Get("КоличествоНовыхАвтоВзвешиваний") == 1, "a new weighing");
+                platform.Call("ВыбратьАвтоВзвешивание");
+                Thread.Sleep(500);
+                Assert.Empty(platform.Events("UpdateAutoVsvSelect"));
+                Assert.Equal(0, platform.Get("АвтоВзвешиваниеВыбрано"));
                 Assert.Equal("", platform.Call("ПолучитьПараметрАвтоВзвешивания", "CODE"));
             }
         }

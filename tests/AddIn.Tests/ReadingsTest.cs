@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
+using System.Threading;
 using Xunit;
 
 namespace AddIn.Tests
@@ -37,6 +38,31 @@ namespace AddIn.Tests
         }
 
         [Fact]
+        public void PollsWithoutAScalesNameOrWithEmptyParametersAreNotTaken()
+        {
+            using (StandIn server = new StandIn())
+            using (Platform platform = new Platform())
+            {
+                Dictionary<string, object> data = server.Params;
+                data.Remove("VesyName");
+                server.Params = data;
+                platform.Call("ОткрытьСерверВесы", server.Url, false);
+                Platform.WaitUntil(() => platform.Events("ServerUpdatePhoto").Length > 0, "the photos");
+                Thread.Sleep(1200);
+                Assert.Empty(platform.Events("ServerUpdateParam"));
+                Assert.Equal("Сервер", platform.Get("Масса"));
+
+                server.Write("params.json", "{\r\n}\r\n");
+                Platform.WaitUntil(() => Array.Exists(platform.Events("error"), e => e[2].Contains("вернул пустое значение параметров")), "the empty parameters' error");
+                Assert.Empty(platform.Events("ServerUpdateParam"));
+
+                data["VesyName"] = "Весы 1";
+                server.Params = data;
+                Platform.WaitUntil(() => (string)platform.Get("Масса") == "12340", "the mass");
+            }
+        }
+
+        [Fact]
         public void EveryCameraGivesItsPhotoInFourForms()
         {
             using (StandIn server = new StandIn())
@@ -68,10 +94,13 @@ namespace AddIn.Tests
                 Platform.WaitUntil(() => Array.Exists(platform.Events("error"), e => e[2].Contains(unreachable + "Img1.jpg")), "the photos' error");
                 Assert.Equal(0, platform.Get("СерверОткрыт"));
                 Assert.Equal("Сервер", platform.Get("Масса"));
+                platform.Call("ВыходПользователя", "Иванов");
+                Assert.Contains(platform.Events("error"), e => e[2].Contains(unreachable + "RunCmd"));
 
                 platform.Set("ОтображатьОшибки", 0m);
                 int shown = platform.Events("error").Length;
-                System.Threading.Thread.Sleep(1500);
+                platform.Call("ВыходПользователя", "Иванов");
+                Thread.Sleep(1500);
                 Assert.Equal(shown, platform.Events("error").Length);
             }
         }

@@ -35,7 +35,16 @@ namespace AddIn.Tests
         public Dictionary<string, object> Params
         {
             get { return (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(File.ReadAllText(Path.Combine(Folder, "params.json"))); }
-            set { File.WriteAllText(Path.Combine(Folder, "params.json"), new JavaScriptSerializer().Serialize(value)); }
+            set { Write("params.json", new JavaScriptSerializer().Serialize(value)); }
+        }
+
+        /// <summary>
+        /// Replaces a data file whole, so that the stand-in never reads it half written.
+        /// </summary>
+        public void Write(string file, string text)
+        {
+            File.WriteAllText(Path.Combine(Folder, file + ".new"), text);
+            File.Replace(Path.Combine(Folder, file + ".new"), Path.Combine(Folder, file), null);
         }
 
         public string Log
