@@ -14,9 +14,8 @@ namespace AddIn.Tests
             using (StandIn server = new StandIn())
             using (Platform platform = new Platform())
             {
-                platform.Call("ОткрытьСерверВесы", server.Url, false);
-                Platform.WaitUntil(() => (string)platform.Get("Масса") == "12340", "the first mass");
-                Assert.Equal("Весы 1", platform.Get("ИмяВесов"));
+                platform.Open(server);
+                Assert.Equal("12340", platform.Get("Масса"));
                 Assert.Equal(10, platform.Get("Частота"));
                 Assert.Equal("А123ВС", platform.Get("Камера1НомерТС"));
                 Assert.Equal("0012345678", platform.Get("Считыватель1Идент"));
