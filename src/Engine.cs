@@ -212,7 +212,7 @@ namespace AddIn
                     try
                     {
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        NewParams = serializer.Deserialize<global::AddIn.VesyParams>(Data);
+                        NewParams = serializer.Deserialize<global::AddIn.VesyParams>(Data) ?? new VesyParams();
                         // ParamsOld must point at the previous snapshot before Params is replaced,
                         // because UpdateEvents compares the two to decide which events to raise.
                         ParamsOld = new VesyParams();
@@ -293,7 +293,7 @@ namespace AddIn
                 try
                 {
                     System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    AutoVsvParams = serializer.Deserialize<global::AddIn.VesyAutoVsvParams>(Data);
+                    AutoVsvParams = serializer.Deserialize<global::AddIn.VesyAutoVsvParams>(Data) ?? new VesyAutoVsvParams();
                 }
                 catch (Exception e)
                 {

@@ -55,6 +55,10 @@ namespace AddIn.Tests
                 Platform.WaitUntil(() => Array.Exists(platform.Events("error"), e => e[2].Contains("вернул пустое значение параметров")), "the empty parameters' error");
                 Assert.Empty(platform.Events("ServerUpdateParam"));
 
+                server.Write("params.json", "");
+                Thread.Sleep(1500);
+                Assert.Empty(platform.Events("ServerUpdateParam"));
+
                 data["VesyName"] = "Весы 1";
                 server.Params = data;
                 Platform.WaitUntil(() => (string)platform.Get("Масса") == "12340", "the mass");
