@@ -1454,7 +1454,7 @@ namespace AddIn
             // At most one record read runs at a time. A call made while the previous read thread
             // is still running is ignored, not queued.
             if(threadGetRecordAutoVsv != null)
-            if(threadGetRecordAutoVsv.ThreadState == ThreadState.Running)
+            if(threadGetRecordAutoVsv.IsAlive)
                 return;
 
             threadGetRecordAutoVsv = new Thread(new ThreadStart(CollectGetRecordAutoVsv));

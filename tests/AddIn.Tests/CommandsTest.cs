@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -111,8 +113,20 @@ namespace AddIn.Tests
                 platform.Call("УстановитьРежимАвтоВзвешивания", 2m);
                 Platform.WaitUntil(() => (int)platform.Get("РежимАвтоВзвешивания") == 2, "the mode");
 
-                platform.Call("ВыбратьАвтоВзвешивание");
+                // A command whose body has not all arrived holds the stand-in up, so the record's
+                // read waits on the network when it is asked for the second time.
+                using (TcpClient held = new TcpClient("127.0.0.1", new Uri(server.Url).Port))
+                {
+                    byte[] request = Encoding.ASCII.GetBytes("POST /RunCmd HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: 12\r\n\r\n");
+                    held.GetStream().Write(request, 0, request.Length);
+                    Thread.Sleep(300);
+                    platform.Call("ВыбратьАвтоВзвешивание");
+                    Thread.Sleep(300);
+                    platform.Call("ВыбратьАвтоВзвешивание");
+                }
                 Platform.WaitUntil(() => platform.Events("UpdateAutoVsvSelect").Length == 1, "UpdateAutoVsvSelect");
+                Thread.Sleep(500);
+                Assert.Single(platform.Events("UpdateAutoVsvSelect"));
                 Assert.Equal("000000017", platform.Events("UpdateAutoVsvSelect")[0][2]);
                 Assert.Equal(1, platform.Get("АвтоВзвешиваниеВыбрано"));
                 Assert.Equal("Щебень", platform.Call("ПолучитьПараметрАвтоВзвешивания", "gruz_name"));
