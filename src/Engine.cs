@@ -456,13 +456,13 @@ namespace AddIn
             Params.Massa = "Сервер";
         }
         /// <summary>
-        /// If an earlier thread is still running, Stop is called first so that two pollers never
-        /// write the same fields at once.
+        /// If an earlier thread is still alive, even asleep between passes or waiting on the
+        /// network, Stop is called first so that two pollers never write the same fields at once.
         /// </summary>
         public void Start()
         {
             if (threadParams != null)
-            if (threadParams.ThreadState == ThreadState.Running)
+            if (threadParams.IsAlive || threadPhoto.IsAlive)
                 Stop();
 
             threadParams = new Thread(new ThreadStart(CollectParams));
