@@ -853,7 +853,7 @@ namespace AddIn
             // Image.FromStream needs its stream open for the whole life of the image, so ms is
             // left undisposed here.
             MemoryStream ms = new MemoryStream(engine.btImgJpeg1);
-            Image image = Image.FromStream(ms, false);
+            using (Image image = Image.FromStream(ms, false))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 // Decodes the camera image and re-encodes it as BMP, which is much larger than the
@@ -866,7 +866,7 @@ namespace AddIn
         public string ПолучитьФотоБМПКамеры2()
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg2);
-            Image image = Image.FromStream(ms, false);
+            using (Image image = Image.FromStream(ms, false))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            
@@ -877,7 +877,7 @@ namespace AddIn
         public string ПолучитьФотоБМПКамеры3()
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg3);
-            Image image = Image.FromStream(ms, false);
+            using (Image image = Image.FromStream(ms, false))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            
@@ -888,7 +888,7 @@ namespace AddIn
         public string ПолучитьФотоБМПКамеры4()
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg4);
-            Image image = Image.FromStream(ms, false);
+            using (Image image = Image.FromStream(ms, false))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            
@@ -934,9 +934,8 @@ namespace AddIn
         public string ПолучитьФотоПоРазмеруКамеры1(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg1);
-            Image image = Image.FromStream(ms, false);
-            // The resized copy replaces the reference. The decoded original is not disposed here.
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);            
@@ -947,8 +946,8 @@ namespace AddIn
         public string ПолучитьФотоПоРазмеруКамеры2(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg2);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);            
@@ -959,8 +958,8 @@ namespace AddIn
         public string ПолучитьФотоПоРазмеруКамеры3(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg3);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);            
@@ -971,8 +970,8 @@ namespace AddIn
         public string ПолучитьФотоПоРазмеруКамеры4(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg4);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Jpeg);            
@@ -983,8 +982,8 @@ namespace AddIn
         public string ПолучитьФотоБМППоРазмеруКамеры1(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg1);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            
@@ -995,8 +994,8 @@ namespace AddIn
         public string ПолучитьФотоБМППоРазмеруКамеры2(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg2);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            
@@ -1010,8 +1009,8 @@ namespace AddIn
         public string ПолучитьФотоБМППоРазмеруКамеры3(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg3);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            
@@ -1022,8 +1021,8 @@ namespace AddIn
         public string ПолучитьФотоБМППоРазмеруКамеры4(int Width, int Height)
         {
             MemoryStream ms = new MemoryStream(engine.btImgJpeg4);
-            Image image = Image.FromStream(ms, false);
-            image = ResizeImage(image, new System.Drawing.Size(Width, Height));
+            using (Image source = Image.FromStream(ms, false))
+            using (Image image = ResizeImage(source, new System.Drawing.Size(Width, Height)))
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Bmp);            

@@ -184,12 +184,9 @@ namespace AddIn
 
                 try
                 {
-                    Stream ReceiveStream = Client.OpenRead(FullUrlParams);
-                    System.IO.StreamReader Reader = new System.IO.StreamReader(ReceiveStream, System.Text.Encoding.Default);
-                    Data = Reader.ReadToEnd();
-                    ReceiveStream.Close();
-                    Reader.Close();
-
+                    using (Stream ReceiveStream = Client.OpenRead(FullUrlParams))
+                    using (System.IO.StreamReader Reader = new System.IO.StreamReader(ReceiveStream, System.Text.Encoding.Default))
+                        Data = Reader.ReadToEnd();
                 }
                 catch (Exception e)
                 {
@@ -235,11 +232,10 @@ namespace AddIn
                     WasError = true;
                 }
 
-                if (WasError || (ServerIsOpen != 1))
+                if (WasError)
                     ClearParams();
-                if (!WasError && !(ServerIsOpen == 1))
+                if (!WasError && Interlocked.CompareExchange(ref ServerIsOpen, 1, 0) == 0)
                 {
-                    ServerIsOpen = 1;
                     SendExternalEvent(DebugMode, "1CToWebServer", "ServerOpen", Url);
                 }
                 if (!WasError)
@@ -267,16 +263,13 @@ namespace AddIn
 
             try
             {
-                Stream ReceiveStream = Client.OpenRead(FullUrlParamsAutoVsv);
-                System.IO.StreamReader Reader = new System.IO.StreamReader(ReceiveStream, System.Text.Encoding.Default);
-                Data = Reader.ReadToEnd();
-                ReceiveStream.Close();
-                Reader.Close();
-
+                using (Stream ReceiveStream = Client.OpenRead(FullUrlParamsAutoVsv))
+                using (System.IO.StreamReader Reader = new System.IO.StreamReader(ReceiveStream, System.Text.Encoding.Default))
+                    Data = Reader.ReadToEnd();
             }
             catch (Exception e)
             {
-                SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("сервер {0} недоступен по причине: {1}", FullUrlParams, e.Message.ToString()));
+                SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("сервер {0} недоступен по причине: {1}", FullUrlParamsAutoVsv, e.Message.ToString()));
                 Data = "";
                 WasError = true;
             }
@@ -297,7 +290,7 @@ namespace AddIn
                 }
                 catch (Exception e)
                 {
-                    SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("Ошибка парсинга json параметров сервера {0} по причине {1}", FullUrlParams, e.Message.ToString()));
+                    SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("Ошибка парсинга json параметров сервера {0} по причине {1}", FullUrlParamsAutoVsv, e.Message.ToString()));
                     WasError = true;
                 }
             }
@@ -319,7 +312,7 @@ namespace AddIn
             if (ParamsOld.Freq != Params.Freq)
                 SendExternalEvent(DebugMode, "1CToWebServer", "UpdateFreq", Params.Freq.ToString() );
             if (ParamsOld.Stab != Params.Stab)
-                SendExternalEvent(DebugMode, "1CToWebServer", "UpdatefSTABIL", Params.Massa );
+                SendExternalEvent(DebugMode, "1CToWebServer", "UpdatefSTABIL", Params.Stab.ToString() );
             if (ParamsOld.StateVesyName != Params.StateVesyName)
                 SendExternalEvent(DebugMode, "1CToWebServer", "UpdateStateVesyName", Params.StateVesyName);
             if (ParamsOld.fCamRecognTS != Params.fCamRecognTS)
@@ -397,8 +390,8 @@ namespace AddIn
         /// </summary>
         public byte[] GetBmpFromJpg(byte[] JpgSrc)
         {
-            MemoryStream memstr = new MemoryStream(JpgSrc);
-            Image img = (Image)Image.FromStream(memstr, false);
+            using (MemoryStream memstr = new MemoryStream(JpgSrc))
+            using (Image img = (Image)Image.FromStream(memstr, false))
             using (MemoryStream ms = new MemoryStream())
             {
                 img.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
@@ -423,9 +416,8 @@ namespace AddIn
 
                 // A good photo pass can also raise ServerOpen, so whichever thread succeeds first
                 // reports the connection.
-                if (!WasError && !(ServerIsOpen == 1))
+                if (!WasError && Interlocked.CompareExchange(ref ServerIsOpen, 1, 0) == 0)
                 {
-                    ServerIsOpen = 1;
                     SendExternalEvent(DebugMode, "1CToWebServer", "ServerOpen", Url);
                 }
                 if (!WasError)
