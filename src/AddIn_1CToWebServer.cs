@@ -9,7 +9,7 @@ using System.Threading;
 namespace AddIn
 {
     /// <summary>
-    /// COM-visible add-in. Every command to the scale server is a form POST to engine.FullUrlComand
+    /// COM-visible add-in. Every command to the scale server is a form POST to engine.FullUrlCommand
     /// whose "Name" field selects the operation. Most commands run on their own thread so the
     /// calling platform does not wait for the network.
     /// </summary>
@@ -32,8 +32,8 @@ namespace AddIn
         Thread threadLogout;
         Thread threadSetEmul;
         Thread threadSetNull;
-        Thread threadSaveDucum;
-        Thread threadSaveParamDucum;
+        Thread threadSaveDocument;
+        Thread threadSaveDocumentParam;
         Thread threadSetVsv;
         Thread threadSetModeAutoVsv;
         Thread threadGetRecordAutoVsv;
@@ -43,18 +43,18 @@ namespace AddIn
         /// <summary>
         /// Time of the last emulated reading actually sent, used by the 300 ms throttle.
         /// </summary>
-        DateTime saveTimeComandSetEmul = DateTime.Now;
+        DateTime saveTimeCommandSetEmul = DateTime.Now;
 
         public AddIn_1CToWebServer()
       {
             engine = new Engine();
             engine.DebugMode = false;
-            // All engine errors and notices pass through OnExtenalEvent, so the debug and
+            // All engine errors and notices pass through OnExternalEvent, so the debug and
             // ShowErrors rules apply to them too.
-            engine.SendExternalEvent += new ExternalEventHandler(OnExtenalEvent);
+            engine.SendExternalEvent += new ExternalEventHandler(OnExternalEvent);
         }
 
-        public void OnExtenalEvent(bool debugMode, string source, string message, string data)
+        public void OnExternalEvent(bool debugMode, string source, string message, string data)
       {
             // In debug mode the event is shown in a modal message box instead of being sent to the
             // platform. The box blocks whichever thread raised it until it is closed.
@@ -1046,11 +1046,11 @@ namespace AddIn
                 reqparm.Add("Name", "UDVV_SetOut");
                 reqparm.Add("NBit", p.NBit.ToString());
                 reqparm.Add("_Value", p.Value.ToString());
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1075,11 +1075,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetLogin");
                 reqparm.Add("USER_BASA", p.strValue);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1101,11 +1101,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetLogout");
                 reqparm.Add("USER_BASA", p.strValue);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1128,11 +1128,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetEmulMassa");
                 reqparm.Add("MASSA", p.stMassa);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1144,11 +1144,11 @@ namespace AddIn
             // For example, "1500" at t=0 is sent, "1600" at t=200 ms is dropped, "0" at t=250 ms
             // is sent, and "1700" at t=400 ms is dropped again because the window now starts at
             // 250 ms.
-            if (saveTimeComandSetEmul.AddMilliseconds(300) > DateTime.Now  &&  stMassa.Trim() != "0")
+            if (saveTimeCommandSetEmul.AddMilliseconds(300) > DateTime.Now  &&  stMassa.Trim() != "0")
                 return;
             // The time is stored before the thread starts, so the throttle counts from when the
             // request left, not from when the server answered.
-            saveTimeComandSetEmul = DateTime.Now;
+            saveTimeCommandSetEmul = DateTime.Now;
             ParamSetEmul p = new ParamSetEmul();
             // Leading and trailing blanks are removed here and in the "0" check above, so " 0 "
             // also counts as a reset.
@@ -1169,11 +1169,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetNull");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1190,11 +1190,11 @@ namespace AddIn
                 // Mass is sent as the integer formatted with the current culture.
                 reqparm.Add("MASSA", p.MASSA.ToString());
                 reqparm.Add("USER_BASA", p.USER_BASA);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1208,7 +1208,7 @@ namespace AddIn
             threadSetVsv.Start(p);
         }
 
-        public void CollateSaveDucum(object param)
+        public void CollateSaveDocument(object param)
         {
             ParamSaveDoc p = (ParamSaveDoc)param;
             try
@@ -1270,7 +1270,7 @@ namespace AddIn
                 reqparm.Add("NETTO", p.NETTO);
                 reqparm.Add("ENABLE", p.ENABLE);
 
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
                 // The selection is cleared only after the upload returns normally. If the upload
                 // throws, control goes to the catch, the selected record stays selected, and the
                 // document can be sent again.
@@ -1282,7 +1282,7 @@ namespace AddIn
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1333,14 +1333,14 @@ namespace AddIn
             p.NETTO = NETTO;
             p.ENABLE = ENABLE;
 
-            threadSaveDucum = new Thread(new ParameterizedThreadStart(CollateSaveDucum));
-            threadSaveDucum.Start(p);
+            threadSaveDocument = new Thread(new ParameterizedThreadStart(CollateSaveDocument));
+            threadSaveDocument.Start(p);
             // Returns at once with an empty string. The real outcome is known only through the
             // "error" event raised from the worker thread.
             return "";
         }
 
-        public void CollateSaveDucumParam(object param)
+        public void CollateSaveDocumentParam(object param)
         {
             ParamSaveDocParamer p = (ParamSaveDocParamer)param;
             try
@@ -1353,11 +1353,11 @@ namespace AddIn
                 reqparm.Add("NameValue", p.NameValue);
                 reqparm.Add("_Value", p._Value);
 
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1367,8 +1367,8 @@ namespace AddIn
             p.Guid = Guid;
             p.NameValue = NameValue;
             p._Value = _Value;
-            threadSaveParamDucum = new Thread(new ParameterizedThreadStart(CollateSaveDucumParam));
-            threadSaveParamDucum.Start(p);
+            threadSaveDocumentParam = new Thread(new ParameterizedThreadStart(CollateSaveDocumentParam));
+            threadSaveDocumentParam.Start(p);
             // Returns before the request is made, so the empty string says nothing about success.
             return "";
         }
@@ -1384,11 +1384,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "AutoVsv_SetMode");
                 reqparm.Add("Mode", Mode.ToString());
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1436,7 +1436,7 @@ namespace AddIn
             if (!PhotoNotDefined)
             {
                 engine.AutoVsv_Selected = 1;
-                OnExtenalEvent(engine.DebugMode, AddInName, "UpdateAutoVsvSelect", engine.AutoVsvParams.CODE);
+                OnExternalEvent(engine.DebugMode, AddInName, "UpdateAutoVsvSelect", engine.AutoVsvParams.CODE);
             }
   
             // Always reset, whether or not a record was selected, so the read-in-progress marker
@@ -1519,11 +1519,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetDOPUSK");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1535,11 +1535,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetDOPUSK1");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1551,11 +1551,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetDOPUSK2");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 
@@ -1592,11 +1592,11 @@ namespace AddIn
                 reqparm.Add("Name", "SetAxis");
                 reqparm.Add("GUID", p.Guid);
                 reqparm.Add("MASSA", p.MASSA.ToString());
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlComand), "POST", reqparm);
+                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExtenalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlComand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
             }
         }
 

@@ -43,7 +43,7 @@ namespace AddIn
                     FullUrlPhotoAutoVsv3_2 = _url + "ImgAutoVsv3_2.jpg";
                     FullUrlPhotoAutoVsv4_2 = _url + "ImgAutoVsv4_2.jpg";
 
-                    FullUrlComand = _url + "RunCmd";
+                    FullUrlCommand = _url + "RunCmd";
                 }
                 else
                 {
@@ -64,7 +64,7 @@ namespace AddIn
                     FullUrlPhotoAutoVsv3_2 = _url + "/ImgAutoVsv3_2.jpg";
                     FullUrlPhotoAutoVsv4_2 = _url + "/ImgAutoVsv4_2.jpg";
 
-                    FullUrlComand = _url + "/RunCmd";
+                    FullUrlCommand = _url + "/RunCmd";
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace AddIn
         public String FullUrlPhotoAutoVsv3_2 = "";
         public String FullUrlPhotoAutoVsv4_2 = "";
 
-        public String FullUrlComand = "";
+        public String FullUrlCommand = "";
 
         public int _paramsTimeout = 200;
         public int _photoTimeout = 100;
