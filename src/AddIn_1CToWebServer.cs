@@ -1033,7 +1033,7 @@ namespace AddIn
             return Convert.ToBase64String(engine.btImgBmp4);
         }
         
-        public void CollateUdvvSetOut(object param)
+        public void SendUdvvSetOut(object param)
         {
             // Runs on a worker thread. The response body is ignored, and any failure, including an
             // empty URL, is reported only as an "error" event.
@@ -1061,11 +1061,11 @@ namespace AddIn
             p.Value = _Value;
             // A new thread per call, so output changes requested back to back are not guaranteed
             // to reach the server in call order.
-            threadSetUDVVOut = new Thread(new ParameterizedThreadStart(CollateUdvvSetOut));
+            threadSetUDVVOut = new Thread(new ParameterizedThreadStart(SendUdvvSetOut));
             threadSetUDVVOut.Start(p);
         }
 
-        public void CollateLogin(object param)
+        public void SendLogin(object param)
         {
             ParamString p = (ParamString)param;
             try
@@ -1087,11 +1087,11 @@ namespace AddIn
         {
             ParamString p = new ParamString();
             p.strValue = USER_BASA;
-            threadLogin = new Thread(new ParameterizedThreadStart(CollateLogin));
+            threadLogin = new Thread(new ParameterizedThreadStart(SendLogin));
             threadLogin.Start(p);
         }
         
-        public void CollateLogout(object param)
+        public void SendLogout(object param)
         {
             ParamString p = (ParamString)param;
             try
@@ -1115,10 +1115,10 @@ namespace AddIn
             p.strValue = USER_BASA;
             // Runs on the caller's thread, unlike login, so the caller waits until the server
             // answers or the request times out.
-            CollateLogout(p);
+            SendLogout(p);
         }
 
-        public void CollateSetEmul(object param)
+        public void SendSetEmul(object param)
         {
             ParamSetEmul p = (ParamSetEmul)param;
             try
@@ -1153,7 +1153,7 @@ namespace AddIn
             // Leading and trailing blanks are removed here and in the "0" check above, so " 0 "
             // also counts as a reset.
             p.stMassa = stMassa.Trim();
-            threadSetEmul = new Thread(new ParameterizedThreadStart(CollateSetEmul));
+            threadSetEmul = new Thread(new ParameterizedThreadStart(SendSetEmul));
             threadSetEmul.Start(p);
         }
 
@@ -1177,7 +1177,7 @@ namespace AddIn
             }
         }
 
-        public void CollateSetVsv(object param)
+        public void SendSetVsv(object param)
         {
             ParamSetVsv p = (ParamSetVsv)param;
             try
@@ -1204,11 +1204,11 @@ namespace AddIn
             p.Guid = Guid;
             p.MASSA = MASSA;
             p.USER_BASA = USER_BASA;
-            threadSetVsv = new Thread(new ParameterizedThreadStart(CollateSetVsv));
+            threadSetVsv = new Thread(new ParameterizedThreadStart(SendSetVsv));
             threadSetVsv.Start(p);
         }
 
-        public void CollateSaveDocument(object param)
+        public void SendSaveDocument(object param)
         {
             ParamSaveDoc p = (ParamSaveDoc)param;
             try
@@ -1333,14 +1333,14 @@ namespace AddIn
             p.NETTO = NETTO;
             p.ENABLE = ENABLE;
 
-            threadSaveDocument = new Thread(new ParameterizedThreadStart(CollateSaveDocument));
+            threadSaveDocument = new Thread(new ParameterizedThreadStart(SendSaveDocument));
             threadSaveDocument.Start(p);
             // Returns at once with an empty string. The real outcome is known only through the
             // "error" event raised from the worker thread.
             return "";
         }
 
-        public void CollateSaveDocumentParam(object param)
+        public void SendSaveDocumentParam(object param)
         {
             ParamSaveDocParamer p = (ParamSaveDocParamer)param;
             try
@@ -1367,13 +1367,13 @@ namespace AddIn
             p.Guid = Guid;
             p.NameValue = NameValue;
             p._Value = _Value;
-            threadSaveDocumentParam = new Thread(new ParameterizedThreadStart(CollateSaveDocumentParam));
+            threadSaveDocumentParam = new Thread(new ParameterizedThreadStart(SendSaveDocumentParam));
             threadSaveDocumentParam.Start(p);
             // Returns before the request is made, so the empty string says nothing about success.
             return "";
         }
 
-        public void CollectSetAutoVsv(object param)
+        public void SendSetModeAutoVsv(object param)
         {
             // The thread argument is the boxed int passed to Start, so the unbox must stay (int).
             int Mode = (int)param;
@@ -1394,8 +1394,8 @@ namespace AddIn
 
         public void УстановитьРежимАвтоВзвешивания(int Mode)
         {
-            threadSetModeAutoVsv = new Thread(new ParameterizedThreadStart(CollectSetAutoVsv));
-            // Mode is boxed into the thread argument and unboxed in CollectSetAutoVsv.
+            threadSetModeAutoVsv = new Thread(new ParameterizedThreadStart(SendSetModeAutoVsv));
+            // Mode is boxed into the thread argument and unboxed in SendSetModeAutoVsv.
             threadSetModeAutoVsv.Start(Mode);
         }
 
@@ -1511,7 +1511,7 @@ namespace AddIn
         /// Each permit variant differs only in the command name sent: SetDOPUSK, SetDOPUSK1 or
         /// SetDOPUSK2.
         /// </summary>
-        public void CollectSetDopusk()
+        public void SendSetDopusk()
         {
             try
             {
@@ -1527,7 +1527,7 @@ namespace AddIn
             }
         }
 
-        public void CollectSetDopusk1()
+        public void SendSetDopusk1()
         {
             try
             {
@@ -1543,7 +1543,7 @@ namespace AddIn
             }
         }
 
-        public void CollectSetDopusk2()
+        public void SendSetDopusk2()
         {
             try
             {
@@ -1563,23 +1563,23 @@ namespace AddIn
         {
             // All three permit commands share one thread field, so it refers only to the most
             // recently started one.
-            threadSetDopusk = new Thread(new ThreadStart(CollectSetDopusk));
+            threadSetDopusk = new Thread(new ThreadStart(SendSetDopusk));
             threadSetDopusk.Start();
         }
 
         public void УстановитьРазрешитьПроезд1()
         {
-            threadSetDopusk = new Thread(new ThreadStart(CollectSetDopusk1));
+            threadSetDopusk = new Thread(new ThreadStart(SendSetDopusk1));
             threadSetDopusk.Start();
         }
         
         public void УстановитьРазрешитьПроезд2()
         {
-            threadSetDopusk = new Thread(new ThreadStart(CollectSetDopusk2));
+            threadSetDopusk = new Thread(new ThreadStart(SendSetDopusk2));
             threadSetDopusk.Start();
             
         }
-        public void CollateSetAxis(object param)
+        public void SendSetAxis(object param)
         {
             // Reuses the weighing parameter type. Only Guid and MASSA are sent, and USER_BASA is
             // left unset.
@@ -1605,7 +1605,7 @@ namespace AddIn
             ParamSetVsv p = new ParamSetVsv();
             p.Guid = Guid;
             p.MASSA = MASSA;
-            threadSetAxis = new Thread(new ParameterizedThreadStart(CollateSetAxis));
+            threadSetAxis = new Thread(new ParameterizedThreadStart(SendSetAxis));
             // Fire and forget. Failures reach the platform only as an "error" event, and only when
             // errors are enabled.
             threadSetAxis.Start(p);
