@@ -790,14 +790,14 @@ namespace AddIn
             }
         }
 
-        public void ОткрытьСерверВесы(string ServerPort, bool debugMode)
+        public void ОткрытьСерверВесы(string ServerUrl, bool debugMode)
         {
             // A second open while the engine is running is ignored, so URL, timeouts and periods
             // are not changed on a live connection.
             if (engine.IsOn == 1)
                 return;
 
-            engine.Url = ServerPort;
+            engine.Url = ServerUrl;
             // Timeouts are fixed in code and set before Start, so the first request already uses
             // them.
             engine._paramsTimeout = 100;

@@ -92,7 +92,7 @@ namespace AddIn
         string РежимОсей { get; }
         int КолОсей { get; }
 
-        void ОткрытьСерверВесы(string ServerPort, bool debugMode);
+        void ОткрытьСерверВесы(string ServerUrl, bool debugMode);
         void ЗакрытьСерверВесы();
         string ПолучитьФотоКамеры1();
         string ПолучитьФотоКамеры2();
