@@ -921,14 +921,14 @@ namespace AddIn
             int destHeight = (int)(sourceHeight * nPercent);
 
             Bitmap b = new Bitmap(destWidth, destHeight);
-            Graphics g = Graphics.FromImage((Image)b);
+            Graphics g = Graphics.FromImage(b);
             // Bicubic interpolation gives better downscaling quality at more CPU cost per call.
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 
             g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
             g.Dispose();
 
-            return (Image)b;
+            return b;
         }
 
         public string ПолучитьФотоПоРазмеруКамеры1(int Width, int Height)
@@ -1046,11 +1046,11 @@ namespace AddIn
                 reqparm.Add("Name", "UDVV_SetOut");
                 reqparm.Add("NBit", p.NBit.ToString());
                 reqparm.Add("_Value", p.Value.ToString());
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1075,11 +1075,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetLogin");
                 reqparm.Add("USER_BASA", p.strValue);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1101,11 +1101,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetLogout");
                 reqparm.Add("USER_BASA", p.strValue);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1128,11 +1128,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetEmulMassa");
                 reqparm.Add("MASSA", p.stMassa);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1169,11 +1169,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetNull");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1190,11 +1190,11 @@ namespace AddIn
                 // Mass is sent as the integer formatted with the current culture.
                 reqparm.Add("MASSA", p.MASSA.ToString());
                 reqparm.Add("USER_BASA", p.USER_BASA);
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1270,7 +1270,7 @@ namespace AddIn
                 reqparm.Add("NETTO", p.NETTO);
                 reqparm.Add("ENABLE", p.ENABLE);
 
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
                 // The selection is cleared only after the upload returns normally. If the upload
                 // throws, control goes to the catch, the selected record stays selected, and the
                 // document can be sent again.
@@ -1282,7 +1282,7 @@ namespace AddIn
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1353,11 +1353,11 @@ namespace AddIn
                 reqparm.Add("NameValue", p.NameValue);
                 reqparm.Add("_Value", p._Value);
 
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1384,11 +1384,11 @@ namespace AddIn
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "AutoVsv_SetMode");
                 reqparm.Add("Mode", Mode.ToString());
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1519,11 +1519,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetDOPUSK");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1535,11 +1535,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetDOPUSK1");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1551,11 +1551,11 @@ namespace AddIn
 
                 var reqparm = new NameValueCollection();
                 reqparm.Add("Name", "SetDOPUSK2");
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 
@@ -1592,11 +1592,11 @@ namespace AddIn
                 reqparm.Add("Name", "SetAxis");
                 reqparm.Add("GUID", p.Guid);
                 reqparm.Add("MASSA", p.MASSA.ToString());
-                byte[] responsebytes = client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
+                client.UploadValues(new Uri(engine.FullUrlCommand), "POST", reqparm);
             }
             catch (System.Exception ex)
             {
-                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message.ToString()));
+                OnExternalEvent(engine.DebugMode, AddInName, "error", string.Format("сервер {0} недоступен по причине: {1}", engine.FullUrlCommand, ex.Message));
             }
         }
 

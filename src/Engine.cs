@@ -190,7 +190,7 @@ namespace AddIn
                 }
                 catch (Exception e)
                 {
-                    SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("сервер {0} недоступен по причине: {1}", FullUrlParams, e.Message.ToString()));
+                    SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("сервер {0} недоступен по причине: {1}", FullUrlParams, e.Message));
                     Data = "";
                     WasError = true;
                 }
@@ -209,18 +209,16 @@ namespace AddIn
                     try
                     {
                         System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                        NewParams = serializer.Deserialize<global::AddIn.VesyParams>(Data) ?? new VesyParams();
+                        NewParams = serializer.Deserialize<VesyParams>(Data) ?? new VesyParams();
                         // ParamsOld must point at the previous snapshot before Params is replaced,
                         // because UpdateEvents compares the two to decide which events to raise.
-                        ParamsOld = new VesyParams();
                         ParamsOld = Params;
-                        Params = new VesyParams();
                         Params = NewParams;
                         UpdateEvents();
                     }
                     catch (Exception e)
                     {
-                        SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("Ошибка парсинга json параметров сервера {0} по причине {1}", FullUrlParams, e.Message.ToString()));
+                        SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("Ошибка парсинга json параметров сервера {0} по причине {1}", FullUrlParams, e.Message));
                         WasError = true;
                     }
                 }
@@ -269,7 +267,7 @@ namespace AddIn
             }
             catch (Exception e)
             {
-                SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("сервер {0} недоступен по причине: {1}", FullUrlParamsAutoVsv, e.Message.ToString()));
+                SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("сервер {0} недоступен по причине: {1}", FullUrlParamsAutoVsv, e.Message));
                 Data = "";
                 WasError = true;
             }
@@ -286,11 +284,11 @@ namespace AddIn
                 try
                 {
                     System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-                    AutoVsvParams = serializer.Deserialize<global::AddIn.VesyAutoVsvParams>(Data) ?? new VesyAutoVsvParams();
+                    AutoVsvParams = serializer.Deserialize<VesyAutoVsvParams>(Data) ?? new VesyAutoVsvParams();
                 }
                 catch (Exception e)
                 {
-                    SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("Ошибка парсинга json параметров сервера {0} по причине {1}", FullUrlParamsAutoVsv, e.Message.ToString()));
+                    SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("Ошибка парсинга json параметров сервера {0} по причине {1}", FullUrlParamsAutoVsv, e.Message));
                     WasError = true;
                 }
             }
@@ -352,8 +350,6 @@ namespace AddIn
         /// </summary>
         public byte[] GetPhoto(String FullUrlPhoto, ref bool WasError)
         {
-            byte[] BRet;
-
             try
             {
 
@@ -362,27 +358,22 @@ namespace AddIn
                 if (ServerIsOpen == 1)
                 {
                     ExtendedWebClient wc = new ExtendedWebClient();
-                    BRet = wc.DownloadData(FullUrlPhoto);
-                    return BRet;
+                    return wc.DownloadData(FullUrlPhoto);
                 }
                 else
                 {
                     using (WebClient wc = new WebClient())
                     {
-                        BRet = wc.DownloadData(FullUrlPhoto);
-                        return BRet;
+                        return wc.DownloadData(FullUrlPhoto);
                     }
                 }
             }
             catch (Exception e)
             {
-                SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("при чтении GetPhoto,  {0} недоступен по причине: {1}", FullUrlPhoto, e.Message.ToString()));
+                SendExternalEvent(DebugMode, "1CToWebServer", "error", String.Format("при чтении GetPhoto,  {0} недоступен по причине: {1}", FullUrlPhoto, e.Message));
                 WasError = true;
             }
-            BRet = new byte[0];
-
-
-            return BRet;
+            return new byte[0];
         }
         /// <summary>
         /// Re-encodes a JPEG byte array as BMP bytes. Passing false to FromStream skips embedded
@@ -391,7 +382,7 @@ namespace AddIn
         public byte[] GetBmpFromJpg(byte[] JpgSrc)
         {
             using (MemoryStream memstr = new MemoryStream(JpgSrc))
-            using (Image img = (Image)Image.FromStream(memstr, false))
+            using (Image img = Image.FromStream(memstr, false))
             using (MemoryStream ms = new MemoryStream())
             {
                 img.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
